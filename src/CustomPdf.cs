@@ -89,7 +89,7 @@ namespace Torvavo.CustomPdfGenerator
 			fontStore = new EmbeddedFonts(type);
 
 			//Create the output intent
-			if (type == PdfType.PDF_A_1b) writer.PDFXConformance = PdfWriter.PDFA1B;
+			if (type == PdfType.PDF_A_1b) writer.PdfxConformance = PdfWriter.PDFA1B;
 
 			//general context parameters
 			currentFont = fontStore.GetFont("Arial", 10, FontStyle.Normal, 0, FontUtility.GetFontEncodingString(FontEncoding.Cp1252));
@@ -122,17 +122,17 @@ namespace Torvavo.CustomPdfGenerator
 			//Create the output intent 
 			if (pdfType == PdfType.PDF_A_1b)
 			{
-				PdfDictionary outi = new PdfDictionary(PdfName.OUTPUTINTENT);
+				PdfDictionary outi = new PdfDictionary(PdfName.Outputintent);
 				// PDF/A-1b needs an output intent with an embedded ICC profile. The sRGB profile
 				// from the resources is added to the body and referenced from the catalog.
-				outi.Put(PdfName.OUTPUTCONDITIONIDENTIFIER, new PdfString("sRGB IEC61966-2.1"));
-				outi.Put(PdfName.INFO, new PdfString("sRGB IEC61966-2.1"));
-				outi.Put(PdfName.S, PdfName.GTS_PDFA1);
-				PdfICCBased profile = new PdfICCBased(ICC_Profile.GetInstance(Resources.sRGB));
-				profile.Remove(PdfName.ALTERNATE);
+				outi.Put(PdfName.Outputconditionidentifier, new PdfString("sRGB IEC61966-2.1"));
+				outi.Put(PdfName.Info, new PdfString("sRGB IEC61966-2.1"));
+				outi.Put(PdfName.S, PdfName.GtsPdfa1);
+				PdfIccBased profile = new PdfIccBased(IccProfile.GetInstance(Resources.sRGB));
+				profile.Remove(PdfName.Alternate);
 				PdfIndirectObject ref2 = writer.AddToBody(profile);
-				outi.Put(PdfName.DESTOUTPUTPROFILE, ref2.IndirectReference);
-				writer.ExtraCatalog.Put(PdfName.OUTPUTINTENTS, new PdfArray(outi));
+				outi.Put(PdfName.Destoutputprofile, ref2.IndirectReference);
+				writer.ExtraCatalog.Put(PdfName.Outputintents, new PdfArray(outi));
 			}
 			#endregion
 		}
@@ -259,7 +259,7 @@ namespace Torvavo.CustomPdfGenerator
 						// never changes the stored table, which is needed again for the next page.
 						PdfPTable instance = ProcessTokens(new PdfPTable(_headerTable), HeaderFooter.Header, headerFooterData);
 
-						waterMarkContent.SetRGBColorFill(0, 0, 0);
+						waterMarkContent.SetRgbColorFill(0, 0, 0);
 						// The width follows the page being stamped, so mixed page sizes each get a
 						// table spanning their own area between the margins.
 						instance.TotalWidth = (pageSize.Width) - (document.LeftMargin + document.RightMargin);
@@ -275,7 +275,7 @@ namespace Torvavo.CustomPdfGenerator
 					{
 						PdfPTable instance = ProcessTokens(new PdfPTable(_footerTable), HeaderFooter.Footer, headerFooterData);
 
-						waterMarkContent.SetRGBColorFill(0, 0, 0);
+						waterMarkContent.SetRgbColorFill(0, 0, 0);
 						instance.TotalWidth = (pageSize.Width) - (document.LeftMargin + document.RightMargin);
 
 						instance.SetWidthPercentage(instance.RelativeWidths, pageSize);
@@ -306,18 +306,18 @@ namespace Torvavo.CustomPdfGenerator
 
 			foreach (PdfPRow row in templateInstance.Rows)
 			{
-				foreach (PdfPCell cell in row.Cells)
+				foreach (PdfPCell cell in row.GetCells())
 				{
 					if (cell != null)
 					{
-						if (cell.ContainsTable)
+						if (cell.Table != null)
 						{
 							// Nested tables are processed recursively so tokens inside them are
 							// replaced as well.
-							cell.Table_ = ProcessTokens(cell.Table_, currentlyProcessing, headerFooterData);
+							cell.Table = ProcessTokens(cell.Table, currentlyProcessing, headerFooterData);
 							continue;
 						}
-						else if (cell.ContainsPhrase)
+						else if (cell.Phrase != null)
 						{
 							string cellContent = cell.Phrase.Content;
 
@@ -376,8 +376,8 @@ namespace Torvavo.CustomPdfGenerator
 								// replaced text keeps the template's look.
 								cell.Phrase = new Phrase(cell.Phrase.Leading, pTokenSplit[0], cell.Phrase.Font);
 								int pageTotalResult = headerFooterData.PageTotal - headerFooterData.PageExclusions.Count(x => x.ExcludeFromPageTotal);
-								cell.Phrase.Add(pageTotalResult.ToString());
-								cell.Phrase.Add(pTokenSplit[1]);
+								cell.Phrase.Add(new Chunk(pageTotalResult.ToString(), cell.Phrase.Font));
+								cell.Phrase.Add(new Chunk(pTokenSplit[1], cell.Phrase.Font));
 							}
 
 							else
@@ -718,7 +718,7 @@ namespace Torvavo.CustomPdfGenerator
 		{
 			// The link keeps the family and size of the context font but is always blue and
 			// underlined.
-			Font linkFont = iTextSharp.text.FontFactory.GetFont(context.Font.Font.Familyname, context.Font.Font.Size, Font.UNDERLINE, new iTextSharp.text.Color(0, 0, 255)); //Create a blue, underlined font
+			Font linkFont = iTextSharp.text.FontFactory.GetFont(context.Font.Font.Familyname, context.Font.Font.Size, Font.UNDERLINE, new iTextSharp.text.BaseColor(0, 0, 255)); //Create a blue, underlined font
 			Anchor link = new Anchor(text, linkFont); //Create a "hyperlink" (limbo item for now)
 			link.Reference = linkURL; //Change limbo item to working hyperlink
 			context.Add(link); //Add hyperlink to document content (appears when current Context added to document)
@@ -790,7 +790,7 @@ namespace Torvavo.CustomPdfGenerator
 		/// <param name="linkName"></param>
 		public void AddInternalLink(Context context, string text, string linkName)
 		{
-			Font linkFont = iTextSharp.text.FontFactory.GetFont(context.Font.Font.Familyname, context.Font.Font.Size, Font.UNDERLINE, new iTextSharp.text.Color(0, 0, 255));
+			Font linkFont = iTextSharp.text.FontFactory.GetFont(context.Font.Font.Familyname, context.Font.Font.Size, Font.UNDERLINE, new iTextSharp.text.BaseColor(0, 0, 255));
 			// Jumps to a destination with this name. AddPhrase with a link creates such
 			// destinations through SetLocalDestination.
 			Chunk chunck = new Chunk(text, linkFont).SetLocalGoto(linkName);
@@ -945,7 +945,7 @@ namespace Torvavo.CustomPdfGenerator
 			table.WidthPercentage = 100;
 
 			byte[] rgbColour = GetColour(bgColour);
-			iTextSharp.text.Color backgroundColour = new iTextSharp.text.Color(255, 255, 255);
+			iTextSharp.text.BaseColor backgroundColour = new iTextSharp.text.BaseColor(255, 255, 255);
 
 
 			//build header row
@@ -987,11 +987,11 @@ namespace Torvavo.CustomPdfGenerator
 			table.DefaultCell.BorderWidth = 1;
 			// Without alternation every row gets the chosen colour. With alternation rows 0, 2, 4
 			// get it and the others stay white.
-			if (!colourAlternateLines) backgroundColour = new iTextSharp.text.Color(rgbColour[2], rgbColour[1], rgbColour[0]);
+			if (!colourAlternateLines) backgroundColour = new iTextSharp.text.BaseColor(rgbColour[2], rgbColour[1], rgbColour[0]);
 
 			for (int row = 0; data != null && row < data.GetLength(0); row++)
 			{
-				if (colourAlternateLines && (row % 2) == 0) backgroundColour = new iTextSharp.text.Color(rgbColour[2], rgbColour[1], rgbColour[0]);
+				if (colourAlternateLines && (row % 2) == 0) backgroundColour = new iTextSharp.text.BaseColor(rgbColour[2], rgbColour[1], rgbColour[0]);
 
 				for (int column = 0; column < maxWidth; column++)
 				{
@@ -1010,7 +1010,7 @@ namespace Torvavo.CustomPdfGenerator
 					table.AddCell(cell);
 				}
 
-				if (colourAlternateLines && (row % 2) == 0) backgroundColour = new iTextSharp.text.Color(255, 255, 255);
+				if (colourAlternateLines && (row % 2) == 0) backgroundColour = new iTextSharp.text.BaseColor(255, 255, 255);
 			}
 
 			context.Add(table);
@@ -1438,7 +1438,9 @@ namespace Torvavo.CustomPdfGenerator
 		}
 		private Rectangle FindPageSize(PageSize pageSize, bool portrait)
 		{
-			Rectangle targetPage = iTextSharp.text.PageSize.GetRectangle(pageSize.ToString());
+			// The served PageSize.GetRectangle upper-cases the name and so misses fields such as
+			// Letter; the field of that name is read instead.
+			Rectangle targetPage = (Rectangle)typeof(iTextSharp.text.PageSize).GetField(pageSize.ToString()).GetValue(null);
 			if (portrait)
 				return targetPage;
 			else

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
@@ -8,8 +9,8 @@ namespace Torvavo.CustomPdfGenerator
 
     /// <summary>
     /// Builds one PdfPTable cell by cell, left to right and row by row. Each AddCell variant
-    /// follows the same order: take the next index, format the cell, add it to the table, record
-    /// its Formatting, then advance the column count by its span.
+    /// follows the same order: format the cell, add it to the table, record its Formatting, then
+    /// advance the column count by its span.
     /// </summary>
     public class TableBuilder
     {
@@ -27,11 +28,6 @@ namespace Torvavo.CustomPdfGenerator
         /// it before it is advanced, so it gives the new cell's starting position.
         /// </summary>
         private int _cellCount;
-        /// <summary>
-        /// Each cell's Index is its position in _cellFormats. The row-start pass in FormatCell uses
-        /// this to find the Formatting of cells that were already added.
-        /// </summary>
-        private int _cellIndex;
 
 
         public TableBuilder(TableFormatting tableformatting)
@@ -55,9 +51,6 @@ namespace Torvavo.CustomPdfGenerator
         public TableBuilder AddCell(Formatting cellFormatting, string text)
         {
             PdfPCell cell = new PdfPCell(new Phrase(text, cellFormatting.Font));
-            // The index is taken before FormatCell runs, so it matches the slot that
-            // _cellFormats.Add fills a few lines later.
-            cell.Index = this._cellIndex++;
             cell = FormatCell(cell, cellFormatting);
             _table.AddCell(cell);
 
@@ -84,7 +77,6 @@ namespace Torvavo.CustomPdfGenerator
             // The link here becomes a named destination on the text, so other cells can jump to
             // it. It does not make the text clickable.
             PdfPCell cell = new PdfPCell(new Phrase(CreateTextChunk(text, link, cellFormatting.Font)));
-            cell.Index = this._cellIndex++;
             cell = FormatCell(cell, cellFormatting);
             _table.AddCell(cell);
 
@@ -107,7 +99,6 @@ namespace Torvavo.CustomPdfGenerator
             // by AddCell with a link.
             PdfPCell cell = new PdfPCell(new Phrase(new Chunk(text, cellFormatting.Font).SetLocalGoto(linkName)));
 
-            cell.Index = this._cellIndex++;
             cell = FormatCell(cell, cellFormatting);
             _table.AddCell(cell);
 
@@ -128,7 +119,6 @@ namespace Torvavo.CustomPdfGenerator
         {
             // The Anchor's Reference is the web address that the cell text opens.
             PdfPCell cell = new PdfPCell(new Anchor(text, cellFormatting.Font) { Reference = linkURL });
-            cell.Index = this._cellIndex++;
             cell = FormatCell(cell, cellFormatting);
             _table.AddCell(cell);
 
@@ -151,7 +141,6 @@ namespace Torvavo.CustomPdfGenerator
             // The scale is a percentage of the image's own size, so 100 keeps it unchanged.
             image.ScalePercent(scalePercent);
             PdfPCell cell = new PdfPCell(image);
-            cell.Index = this._cellIndex++;
             cell = FormatCell(cell, cellFormatting);
             _table.AddCell(cell);
 
@@ -165,7 +154,6 @@ namespace Torvavo.CustomPdfGenerator
         public TableBuilder AddCell_Image(Formatting cellFormatting, string filePath)
         {
             PdfPCell cell = new PdfPCell(Image.GetInstance(filePath), true); // fits the cell
-            cell.Index = this._cellIndex++;
             cell = FormatCell(cell, cellFormatting);
             _table.AddCell(cell);
 
@@ -178,7 +166,6 @@ namespace Torvavo.CustomPdfGenerator
         public TableBuilder AddCell_Table(Formatting cellFormatting, TableBuilder table)
         {
             PdfPCell cell = new PdfPCell(table.Table);
-            cell.Index = this._cellIndex++;
             cell = FormatCell(cell, cellFormatting);
             // This is set after FormatCell so it overrides the padding from cellFormatting.
             // Without it, the nested cells' own padding would be doubled.
@@ -327,20 +314,22 @@ namespace Torvavo.CustomPdfGenerator
 
             if (cellColumn == 0 && this._cellCount > 0) // but not on the first column of the first row
             {
-                foreach (PdfPCell afterCell in ((PdfPRow)_table.Rows[_table.Rows.Count - 1]).Cells)
+                PdfPCell[] afterCells = ((PdfPRow)_table.Rows[_table.Rows.Count - 1]).GetCells();
+                // The previous row's cells are the last ones added, in order, so the first of
+                // them has this position in _cellFormats.
+                int afterIndex = _cellFormats.Count - afterCells.Count(x => x != null);
+                foreach (PdfPCell afterCell in afterCells)
                 {
                     // Positions covered by a spanning cell appear as null entries and are skipped.
                     if (afterCell != null)
                     {
-                        // This works only because each Index equals the cell's position in
-                        // _cellFormats.
-                        switch (this._cellFormats[afterCell.Index].GetType().Name)
+                        switch (this._cellFormats[afterIndex].GetType().Name)
                         {
                             case "TableFormatting":
-                                SetBorderFormatting(afterCell, BorderSide.Bottom, ((TableFormatting)_cellFormats[afterCell.Index]).BorderMiddleHorizontal);
+                                SetBorderFormatting(afterCell, BorderSide.Bottom, ((TableFormatting)_cellFormats[afterIndex]).BorderMiddleHorizontal);
                                 break;
                             case "ColumnFormatting":
-                                SetBorderFormatting(afterCell, BorderSide.Bottom, ((ColumnFormatting)_cellFormats[afterCell.Index]).BorderMiddleHorizontal);
+                                SetBorderFormatting(afterCell, BorderSide.Bottom, ((ColumnFormatting)_cellFormats[afterIndex]).BorderMiddleHorizontal);
                                 break;
                             case "RowFormatting":
                                 break; // no effect on middle Cell borders
@@ -349,6 +338,7 @@ namespace Torvavo.CustomPdfGenerator
                             default:
                                 throw new System.InvalidOperationException("Unsupported Formatting derived class");
                         }
+                        afterIndex++;
                     }
                 }
             }
@@ -362,12 +352,12 @@ namespace Torvavo.CustomPdfGenerator
         /// Only the low 24 bits are used as RGB, and the top byte is ignored. For example,
         /// 0x00336699 gives red 51, green 102, blue 153.
         /// </summary>
-        private Color GetColor(uint lvColor)
+        private BaseColor GetColor(uint lvColor)
         {
             byte red = (byte)((lvColor & 0x00FF0000) >> 16);
             byte green = (byte)((lvColor & 0x0000FF00) >> 8);
             byte blue = (byte)(lvColor & 0x000000FF);
-            return new Color(red, green, blue);
+            return new BaseColor(red, green, blue);
         }
 
         /// <summary>
