@@ -959,9 +959,10 @@ namespace Torvavo.CustomPdfGenerator
 					else
 						empty = headers[i];
 
-					// Header cells reuse the context font's family, size, colour and encoding, but
-					// are always bold.
-					PdfPCell cell = new PdfPCell(new Phrase(empty, fontStore.GetFont(context.Font.Font.Familyname, context.Font.Font.Size, FontStyle.Bold, (uint)context.Font.Font.Color.ToArgb(), context.Font.Font.BaseFont.Encoding)));
+					// Header cells reuse the context font's family, size, colour (given as 0xbbggrr)
+					// and encoding, but are always bold.
+					BaseColor colour = context.Font.Font.Color;
+					PdfPCell cell = new PdfPCell(new Phrase(empty, fontStore.GetFont(context.Font.Font.Familyname, context.Font.Font.Size, FontStyle.Bold, (uint)(colour.B << 16 | colour.G << 8 | colour.R), context.Font.Font.BaseFont.Encoding)));
 					cell.UseAscender = true;
 					cell.HorizontalAlignment = EnumConverters.ToElementInt(horizAlign);
 					cell.VerticalAlignment = EnumConverters.ToElementInt(vertAlign);

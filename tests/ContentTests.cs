@@ -103,6 +103,7 @@ public class ContentTests : PdfTest
 
 		PdfReader reader = Write((pdf, doc) =>
 		{
+			pdf.SetFont(doc, "Arial", 10, FontStyle.Normal, 0x0000ff, FontEncoding.Cp1252);
 			pdf.AddSimpleTable(doc, new[] { "A", "B", "C" }, new float[] { 1, 1, 1 }, new[,] { { "r0", "x" }, { "r1", "y" }, { "r2", "z" } }, true, 0x336699, true, HorizontalAlign.Center, VerticalAlign.Middle, 20, 1);
 			pdf.AddSimpleTable(doc, builder, new float[] { 1, 1 }, true, 0xcccccc, false, HorizontalAlign.Left, VerticalAlign.Top, 0, 0);
 		});
@@ -113,6 +114,7 @@ public class ContentTests : PdfTest
 		Assert.Equal(3, text.Split("1 1 1 rg").Length - 1);
 		Assert.Equal(4, text.Split("0.8 0.8 0.8 rg").Length - 1);
 		Assert.Contains(Fonts(reader, 1), font => font.Get(PdfName.Basefont).ToString().EndsWith("Bold"));
+		Assert.DoesNotContain("0 0 1 rg", text);
 	}
 
 	[Fact]

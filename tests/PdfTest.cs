@@ -65,5 +65,5 @@ public abstract class PdfTest : IDisposable
 		return path;
 	}
 
-	public void Dispose() { if (Environment.GetEnvironmentVariable("KEEP") == null) Directory.Delete(Folder, true); else Console.WriteLine(Folder); }
+	public void Dispose() => Directory.Delete(Folder, true);
 }
