@@ -111,30 +111,37 @@ public class HeaderFooterTests : PdfTest
 	[Fact]
 	public void Job15_ImportedPagesWithListsPasswordsScalingAndFooterChoices()
 	{
-		CustomPDF source = NewPdf("source.pdf");
-		source.SetEncryption(PdfWriter.STANDARD_ENCRYPTION_128, null, "owner", PdfWriter.AllowPrinting);
-		source.Open();
-		Pages(source, source.GetDocumentContext(), 4);
-		source.Close();
-		string path = PathOf("source.pdf");
+		foreach ((string name, string owner, int count) in new[] { ("plain.pdf", (string)null, 2), ("locked.pdf", "owner", 4) })
+		{
+			CustomPDF source = NewPdf(name);
+			if (owner != null)
+				source.SetEncryption(PdfWriter.STANDARD_ENCRYPTION_128, null, owner, PdfWriter.AllowPrinting);
+			source.Open();
+			Pages(source, source.GetDocumentContext(), count);
+			source.Close();
+		}
+		string locked = PathOf("locked.pdf");
 
 		PdfReader reader = Write((pdf, doc) =>
 		{
-			pdf.AddExistingPDFContent(path, "1,3-4", "owner", true, false, true, ScaleOption.AutoFitMaintainAspectRatio);
+			pdf.AddExistingPDFContent(PathOf("plain.pdf"));
+			pdf.AddExistingPDFContent(locked, "1,3-4", "owner", true, false, true, ScaleOption.AutoFitMaintainAspectRatio);
 			foreach ((string pages, LvErrorCode code) in new[] { ("a", LvErrorCode.PageRangeNaN), ("4-2", LvErrorCode.PageRangeInvalidOrder), ("1-2-3", LvErrorCode.PageRangeInvalidCount) })
-				Assert.Equal(code, Assert.Throws<LvException>(() => pdf.AddExistingPDFContent(path, pages, "owner", true, true, false, ScaleOption.None)).Code);
+				Assert.Equal(code, Assert.Throws<LvException>(() => pdf.AddExistingPDFContent(locked, pages, "owner", true, true, false, ScaleOption.None)).Code);
 		}, pdf =>
 		{
 			pdf.SetNextPageLayout(Torvavo.CustomPdfGenerator.PageSize.A5, true);
 			pdf.AddSimpleHeaderFooter("Head", "", "", "Foot");
 		});
 
-		Assert.Equal(3, reader.NumberOfPages);
-		Assert.Contains("(body1)", Text(reader, 1));
-		Assert.Contains("(body3)", Text(reader, 2));
-		Assert.Contains("(body4)", Text(reader, 3));
-		Assert.All(new[] { 1, 2, 3 }, page => Assert.DoesNotContain("(Foot)", Text(reader, page)));
-		Assert.Contains("(Head)", Text(reader, 3));
-		Assert.Contains("0.70", Text(reader, 1));
+		Assert.Equal(5, reader.NumberOfPages);
+		Assert.Contains("(Page 2 of 2)", Text(reader, 2));
+		Assert.Contains("(body2)", Text(reader, 2));
+		Assert.Contains("(body1)", Text(reader, 3));
+		Assert.Contains("(body3)", Text(reader, 4));
+		Assert.Contains("(body4)", Text(reader, 5));
+		Assert.All(new[] { 3, 4, 5 }, page => Assert.DoesNotContain("(Foot)", Text(reader, page)));
+		Assert.Contains("(Head)", Text(reader, 5));
+		Assert.Contains("0.70588 0 0 0.70588 0 0 cm", Text(reader, 3));
 	}
 }
