@@ -213,84 +213,92 @@ namespace Torvavo.CustomPdfGenerator
 				FileStream newFile = new FileStream(_path + ".tmp", FileMode.Open);
 				FileStream output = new FileStream(_path, FileMode.Create);
 
-				PdfReader reader = null;
-				PdfStamper stamper = null;
-				// Encrypted output can only be reopened with the owner password. Because the
-				// stamper writes a fresh file, the same encryption settings have to be applied to
-				// it again.
-				if (ownerPassword != null)
+				try
 				{
-					reader = new PdfReader(newFile, GetISOBytes(ownerPassword));
-					stamper = new PdfStamper(reader, output);
-					stamper.SetEncryption(encryptionStrength, userPassword, ownerPassword, permissions);
-				}
-				else
-				{
-					reader = new PdfReader(newFile);
-					stamper = new PdfStamper(reader, output);
-				}
-
-				// Must be set before the page loop so that "<PT>" tokens resolve against the full
-				// page count of the finished file.
-				headerFooterData.PageTotal = reader.NumberOfPages;
-
-				for (int i = 1; i <= reader.NumberOfPages; i++)
-				{
-					PdfContentByte waterMarkContent = stamper.GetOverContent(i);
-					Rectangle pageSize = reader.GetPageSizeWithRotation(i);
-					headerFooterData.CurrentPage = i;
-
-					bool showHeader = true;
-					bool showFooter = true;
-
-					// At most one exclusion exists per page, because AddHeaderFooterExclusion
-					// rejects duplicates, so Find returns that single entry.
-					if (headerFooterData.PageExclusions.Exists(x => x.PageNumber == i))
+					PdfReader reader = null;
+					PdfStamper stamper = null;
+					// Encrypted output can only be reopened with the owner password. Because the
+					// stamper writes a fresh file, the same encryption settings have to be applied to
+					// it again.
+					if (ownerPassword != null)
 					{
-						PageExclusion currentExclusion = headerFooterData.PageExclusions.Find(x => x.PageNumber == i);
-						showHeader = currentExclusion.ShowHeader;
-						showFooter = currentExclusion.ShowFooter;
+						reader = new PdfReader(newFile, GetISOBytes(ownerPassword));
+						stamper = new PdfStamper(reader, output);
+						stamper.SetEncryption(encryptionStrength, userPassword, ownerPassword, permissions);
+					}
+					else
+					{
+						reader = new PdfReader(newFile);
+						stamper = new PdfStamper(reader, output);
 					}
 
-					//HEADER
-					if (_headerTable != null && showHeader)
+					// Must be set before the page loop so that "<PT>" tokens resolve against the full
+					// page count of the finished file.
+					headerFooterData.PageTotal = reader.NumberOfPages;
+
+					for (int i = 1; i <= reader.NumberOfPages; i++)
 					{
-						// Each page works on a copy of the template so that token replacement
-						// never changes the stored table, which is needed again for the next page.
-						PdfPTable instance = ProcessTokens(new PdfPTable(_headerTable), HeaderFooter.Header, headerFooterData);
+						PdfContentByte waterMarkContent = stamper.GetOverContent(i);
+						Rectangle pageSize = reader.GetPageSizeWithRotation(i);
+						headerFooterData.CurrentPage = i;
 
-						waterMarkContent.SetRgbColorFill(0, 0, 0);
-						// The width follows the page being stamped, so mixed page sizes each get a
-						// table spanning their own area between the margins.
-						instance.TotalWidth = (pageSize.Width) - (document.LeftMargin + document.RightMargin);
+						bool showHeader = true;
+						bool showFooter = true;
 
-						instance.SetWidthPercentage(instance.RelativeWidths, pageSize);
-						// The header's top edge sits _offsetHeader points below the page top, and
-						// its left edge sits at _marginLeft.
-						instance.WriteSelectedRows(0, -1, pageSize.GetLeft(_marginLeft), pageSize.GetTop(_offsetHeader), waterMarkContent);
+						// At most one exclusion exists per page, because AddHeaderFooterExclusion
+						// rejects duplicates, so Find returns that single entry.
+						if (headerFooterData.PageExclusions.Exists(x => x.PageNumber == i))
+						{
+							PageExclusion currentExclusion = headerFooterData.PageExclusions.Find(x => x.PageNumber == i);
+							showHeader = currentExclusion.ShowHeader;
+							showFooter = currentExclusion.ShowFooter;
+						}
+
+						//HEADER
+						if (_headerTable != null && showHeader)
+						{
+							// Each page works on a copy of the template so that token replacement
+							// never changes the stored table, which is needed again for the next page.
+							PdfPTable instance = ProcessTokens(new PdfPTable(_headerTable), HeaderFooter.Header, headerFooterData);
+
+							waterMarkContent.SetRgbColorFill(0, 0, 0);
+							// The width follows the page being stamped, so mixed page sizes each get a
+							// table spanning their own area between the margins.
+							instance.TotalWidth = (pageSize.Width) - (document.LeftMargin + document.RightMargin);
+
+							instance.SetWidthPercentage(instance.RelativeWidths, pageSize);
+							// The header's top edge sits _offsetHeader points below the page top, and
+							// its left edge sits at _marginLeft.
+							instance.WriteSelectedRows(0, -1, pageSize.GetLeft(_marginLeft), pageSize.GetTop(_offsetHeader), waterMarkContent);
+						}
+
+						//FOOTER
+						if (_footerTable != null && showFooter)
+						{
+							PdfPTable instance = ProcessTokens(new PdfPTable(_footerTable), HeaderFooter.Footer, headerFooterData);
+
+							waterMarkContent.SetRgbColorFill(0, 0, 0);
+							instance.TotalWidth = (pageSize.Width) - (document.LeftMargin + document.RightMargin);
+
+							instance.SetWidthPercentage(instance.RelativeWidths, pageSize);
+							// The footer's top edge sits _offsetFooter points above the page bottom,
+							// so the table grows downward toward the edge.
+							instance.WriteSelectedRows(0, -1, pageSize.GetLeft(_marginLeft), pageSize.GetBottom(_offsetFooter), waterMarkContent);
+						}
 					}
 
-					//FOOTER
-					if (_footerTable != null && showFooter)
-					{
-						PdfPTable instance = ProcessTokens(new PdfPTable(_footerTable), HeaderFooter.Footer, headerFooterData);
-
-						waterMarkContent.SetRgbColorFill(0, 0, 0);
-						instance.TotalWidth = (pageSize.Width) - (document.LeftMargin + document.RightMargin);
-
-						instance.SetWidthPercentage(instance.RelativeWidths, pageSize);
-						// The footer's top edge sits _offsetFooter points above the page bottom,
-						// so the table grows downward toward the edge.
-						instance.WriteSelectedRows(0, -1, pageSize.GetLeft(_marginLeft), pageSize.GetBottom(_offsetFooter), waterMarkContent);
-					}
+					stamper.Close();
+					reader.Close();
 				}
+				finally
+				{
+					// A token error leaves the stamper open, so the streams are closed and the
+					// temporary copy removed here, or the next Close at this path fails on copy.
+					output.Close();
+					newFile.Close();
 
-				stamper.Close();
-				reader.Close();
-				output.Close();
-				newFile.Close();
-
-				File.Delete(_path + ".tmp");
+					File.Delete(_path + ".tmp");
+				}
 			}
 		}
 
@@ -1397,7 +1405,10 @@ namespace Torvavo.CustomPdfGenerator
 
 		public void Compress(bool Compress)
 		{
-			writer.SetFullCompression();
+			if (Compress)
+			{
+				writer.SetFullCompression();
+			}
 		}
 
 		/// <summary>

@@ -238,9 +238,9 @@ namespace Torvavo.CustomPdfGenerator
                         SetBorderFormatting(cell, BorderSide.Top, ((TableFormatting)cellFormatting).BorderMiddleHorizontal);
                     }
                     SetBorderFormatting(cell, BorderSide.Bottom, cellFormatting.BorderBottom);
-                    // A single column is both the first and the last column, so it gets both outer
-                    // side borders.
-                    if (_tableFormatting.NumberOfColumns == 1)
+                    // A cell spanning from the first to the last column, such as any cell of a
+                    // single column, gets both outer side borders.
+                    if (cellColumn == 0 && cell.Colspan == _tableFormatting.NumberOfColumns)
                     {
                         SetBorderFormatting(cell, BorderSide.Left, cellFormatting.BorderLeft);
                         SetBorderFormatting(cell, BorderSide.Right, cellFormatting.BorderRight);
@@ -250,7 +250,7 @@ namespace Torvavo.CustomPdfGenerator
                         SetBorderFormatting(cell, BorderSide.Left, cellFormatting.BorderLeft);
                         SetBorderFormatting(cell, BorderSide.Right, ((TableFormatting)cellFormatting).BorderMiddleVertical);
                     }
-                    else if (cellColumn == _tableFormatting.NumberOfColumns - 1)
+                    else if (cellColumn + cell.Colspan >= _tableFormatting.NumberOfColumns)
                     {
                         SetBorderFormatting(cell, BorderSide.Left, ((TableFormatting)cellFormatting).BorderMiddleVertical);
                         SetBorderFormatting(cell, BorderSide.Right, cellFormatting.BorderRight);
@@ -279,7 +279,7 @@ namespace Torvavo.CustomPdfGenerator
                 case "RowFormatting":
                     SetBorderFormatting(cell, BorderSide.Top, cellFormatting.BorderTop);
                     SetBorderFormatting(cell, BorderSide.Bottom, cellFormatting.BorderBottom);
-                    if (_tableFormatting.NumberOfColumns == 1)
+                    if (cellColumn == 0 && cell.Colspan == _tableFormatting.NumberOfColumns)
                     {
                         SetBorderFormatting(cell, BorderSide.Left, cellFormatting.BorderLeft);
                         SetBorderFormatting(cell, BorderSide.Right, cellFormatting.BorderRight);
@@ -289,7 +289,7 @@ namespace Torvavo.CustomPdfGenerator
                         SetBorderFormatting(cell, BorderSide.Left, cellFormatting.BorderLeft);
                         SetBorderFormatting(cell, BorderSide.Right, ((RowFormatting)cellFormatting).BorderMiddleVertical);
                     }
-                    else if (cellColumn == _tableFormatting.NumberOfColumns - 1)
+                    else if (cellColumn + cell.Colspan >= _tableFormatting.NumberOfColumns)
                     {
                         SetBorderFormatting(cell, BorderSide.Left, ((RowFormatting)cellFormatting).BorderMiddleVertical);
                         SetBorderFormatting(cell, BorderSide.Right, cellFormatting.BorderRight);

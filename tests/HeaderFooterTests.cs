@@ -78,6 +78,8 @@ public class HeaderFooterTests : PdfTest
 		pdf.AddParagraph(pdf.GetDocumentContext(), "x", HorizontalAlign.Left);
 
 		Assert.Equal(LvErrorCode.FooterTokenError, Assert.Throws<LvException>(() => pdf.Close()).Code);
+		Assert.False(System.IO.File.Exists(PathOf("out.pdf.tmp")));
+		Assert.Contains("(again)", Text(Write((again, doc) => again.AddParagraph(doc, "x", HorizontalAlign.Left), again => again.SetFooter(Band("again"))), 1));
 	}
 
 	[Fact]

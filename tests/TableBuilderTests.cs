@@ -70,6 +70,13 @@ public class TableBuilderTests : PdfTest
 
 		TableBuilder single = new TableBuilder(Table(1)).AddCell(Table(1), "only");
 		Assert.Equal(new float[] { 1, 2, 3, 4 }, Borders(Cell(single, 0, 0)));
+
+		TableFormatting full = Table(3), rest = Table(3);
+		full.ColumnSpan = 3;
+		rest.ColumnSpan = 2;
+		TableBuilder spans = new TableBuilder(Table(3)).AddCell(full, "header").AddCell(Table(3), "a").AddCell(rest, "rest");
+		Assert.Equal(new float[] { 1, 2, 3, 5 }, Borders(Cell(spans, 0, 0)));
+		Assert.Equal(new float[] { 6, 5, 3, 4 }, Borders(Cell(spans, 1, 1)));
 	}
 
 	[Fact]
@@ -87,6 +94,12 @@ public class TableBuilderTests : PdfTest
 		Assert.Equal(new float[] { 7, 0, 0, 8 }, Borders(Cell(builder, 0, 2)));
 		Assert.Equal(new float[] { 1, 5, 3, 4 }, Borders(Cell(builder, 1, 0)));
 		Assert.Equal(new float[] { 6, 2, 3, 4 }, Borders(Cell(builder, 1, 2)));
+
+		RowFormatting fullRow = new RowFormatting { BorderLeft = Line(1), BorderRight = Line(3), BorderMiddleVertical = Line(6), ColumnSpan = 3 };
+		RowFormatting restRow = new RowFormatting { BorderLeft = Line(1), BorderRight = Line(3), BorderMiddleVertical = Line(6), ColumnSpan = 2 };
+		TableBuilder spans = new TableBuilder(Table(3)).AddCell(fullRow, "all").AddCell(row, "a").AddCell(restRow, "rest");
+		Assert.Equal(new float[] { 1, 3 }, Borders(Cell(spans, 0, 0)).Where((width, side) => side % 2 == 0));
+		Assert.Equal(new float[] { 6, 3 }, Borders(Cell(spans, 1, 1)).Where((width, side) => side % 2 == 0));
 	}
 
 	[Fact]
