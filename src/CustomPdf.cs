@@ -122,17 +122,16 @@ namespace Torvavo.CustomPdfGenerator
 			//Create the output intent 
 			if (pdfType == PdfType.PDF_A_1b)
 			{
-				PdfDictionary outi = new PdfDictionary(PdfName.Outputintent);
+				PdfDictionary outputIntent = new PdfDictionary(PdfName.Outputintent);
 				// PDF/A-1b needs an output intent with an embedded ICC profile. The sRGB profile
 				// from the resources is added to the body and referenced from the catalog.
-				outi.Put(PdfName.Outputconditionidentifier, new PdfString("sRGB IEC61966-2.1"));
-				outi.Put(PdfName.Info, new PdfString("sRGB IEC61966-2.1"));
-				outi.Put(PdfName.S, PdfName.GtsPdfa1);
+				outputIntent.Put(PdfName.Outputconditionidentifier, new PdfString("sRGB IEC61966-2.1"));
+				outputIntent.Put(PdfName.Info, new PdfString("sRGB IEC61966-2.1"));
+				outputIntent.Put(PdfName.S, PdfName.GtsPdfa1);
 				PdfIccBased profile = new PdfIccBased(IccProfile.GetInstance(Resources.sRGB));
 				profile.Remove(PdfName.Alternate);
-				PdfIndirectObject ref2 = writer.AddToBody(profile);
-				outi.Put(PdfName.Destoutputprofile, ref2.IndirectReference);
-				writer.ExtraCatalog.Put(PdfName.Outputintents, new PdfArray(outi));
+				outputIntent.Put(PdfName.Destoutputprofile, writer.AddToBody(profile).IndirectReference);
+				writer.ExtraCatalog.Put(PdfName.Outputintents, new PdfArray(outputIntent));
 			}
 			#endregion
 		}
@@ -238,7 +237,7 @@ namespace Torvavo.CustomPdfGenerator
 
 					for (int i = 1; i <= reader.NumberOfPages; i++)
 					{
-						PdfContentByte waterMarkContent = stamper.GetOverContent(i);
+						PdfContentByte overContent = stamper.GetOverContent(i);
 						Rectangle pageSize = reader.GetPageSizeWithRotation(i);
 						headerFooterData.CurrentPage = i;
 
@@ -261,7 +260,7 @@ namespace Torvavo.CustomPdfGenerator
 							// never changes the stored table, which is needed again for the next page.
 							PdfPTable instance = ProcessTokens(new PdfPTable(_headerTable), HeaderFooter.Header, headerFooterData);
 
-							waterMarkContent.SetRgbColorFill(0, 0, 0);
+							overContent.SetRgbColorFill(0, 0, 0);
 							// The width follows the page being stamped, so mixed page sizes each get a
 							// table spanning their own area between the margins.
 							instance.TotalWidth = (pageSize.Width) - (document.LeftMargin + document.RightMargin);
@@ -269,7 +268,7 @@ namespace Torvavo.CustomPdfGenerator
 							instance.SetWidthPercentage(instance.RelativeWidths, pageSize);
 							// The header's top edge sits _offsetHeader points below the page top, and
 							// its left edge sits at _marginLeft.
-							instance.WriteSelectedRows(0, -1, pageSize.GetLeft(_marginLeft), pageSize.GetTop(_offsetHeader), waterMarkContent);
+							instance.WriteSelectedRows(0, -1, pageSize.GetLeft(_marginLeft), pageSize.GetTop(_offsetHeader), overContent);
 						}
 
 						//FOOTER
@@ -277,13 +276,13 @@ namespace Torvavo.CustomPdfGenerator
 						{
 							PdfPTable instance = ProcessTokens(new PdfPTable(_footerTable), HeaderFooter.Footer, headerFooterData);
 
-							waterMarkContent.SetRgbColorFill(0, 0, 0);
+							overContent.SetRgbColorFill(0, 0, 0);
 							instance.TotalWidth = (pageSize.Width) - (document.LeftMargin + document.RightMargin);
 
 							instance.SetWidthPercentage(instance.RelativeWidths, pageSize);
 							// The footer's top edge sits _offsetFooter points above the page bottom,
 							// so the table grows downward toward the edge.
-							instance.WriteSelectedRows(0, -1, pageSize.GetLeft(_marginLeft), pageSize.GetBottom(_offsetFooter), waterMarkContent);
+							instance.WriteSelectedRows(0, -1, pageSize.GetLeft(_marginLeft), pageSize.GetBottom(_offsetFooter), overContent);
 						}
 					}
 
@@ -363,7 +362,7 @@ namespace Torvavo.CustomPdfGenerator
 							{
 								// "(.*?)" is lazy, so each "<TIMESTAMP ...>" ends at its own first
 								// ">", and several tokens in one cell stay separate.
-								cellContent = timestampRegex.Replace(cellContent, new MatchEvaluator(headerFooterData.CustomTimestamp));
+								cellContent = timestampRegex.Replace(cellContent, headerFooterData.CustomTimestamp);
 							}
 
 							if (cellContent.Contains("<P>"))
@@ -801,8 +800,8 @@ namespace Torvavo.CustomPdfGenerator
 			Font linkFont = iTextSharp.text.FontFactory.GetFont(context.Font.Font.Familyname, context.Font.Font.Size, Font.UNDERLINE, new iTextSharp.text.BaseColor(0, 0, 255));
 			// Jumps to a destination with this name. AddPhrase with a link creates such
 			// destinations through SetLocalDestination.
-			Chunk chunck = new Chunk(text, linkFont).SetLocalGoto(linkName);
-			context.Add(chunck);
+			Chunk chunk = new Chunk(text, linkFont).SetLocalGoto(linkName);
+			context.Add(chunk);
 		}
 
 		/// <summary>
@@ -926,7 +925,7 @@ namespace Torvavo.CustomPdfGenerator
 		{
 			int dataWidth;
 
-			string empty = "";
+			string cellText = "";
 
 			// A null or empty data array counts as zero data columns.
 			if (data != null)
@@ -963,14 +962,14 @@ namespace Torvavo.CustomPdfGenerator
 				for (int i = 0; i < maxWidth; i++)
 				{
 					if (i >= headers.GetLength(0))
-						empty = "";
+						cellText = "";
 					else
-						empty = headers[i];
+						cellText = headers[i];
 
 					// Header cells reuse the context font's family, size, colour (given as 0xbbggrr)
 					// and encoding, but are always bold.
 					BaseColor colour = context.Font.Font.Color;
-					PdfPCell cell = new PdfPCell(new Phrase(empty, fontStore.GetFont(context.Font.Font.Familyname, context.Font.Font.Size, FontStyle.Bold, (uint)(colour.B << 16 | colour.G << 8 | colour.R), context.Font.Font.BaseFont.Encoding)));
+					PdfPCell cell = new PdfPCell(new Phrase(cellText, fontStore.GetFont(context.Font.Font.Familyname, context.Font.Font.Size, FontStyle.Bold, (uint)(colour.B << 16 | colour.G << 8 | colour.R), context.Font.Font.BaseFont.Encoding)));
 					cell.UseAscender = true;
 					cell.HorizontalAlignment = EnumConverters.ToElementInt(horizAlign);
 					cell.VerticalAlignment = EnumConverters.ToElementInt(vertAlign);
@@ -1005,11 +1004,11 @@ namespace Torvavo.CustomPdfGenerator
 				for (int column = 0; column < maxWidth; column++)
 				{
 					if (column >= data.GetLength(1))
-						empty = "";
+						cellText = "";
 					else
-						empty = data[row, column];
+						cellText = data[row, column];
 
-					PdfPCell cell = new PdfPCell(new Phrase(empty, context.Font.Font));
+					PdfPCell cell = new PdfPCell(new Phrase(cellText, context.Font.Font));
 					cell.UseAscender = true;
 					cell.HorizontalAlignment = EnumConverters.ToElementInt(horizAlign);
 					cell.VerticalAlignment = EnumConverters.ToElementInt(vertAlign);
@@ -1175,18 +1174,18 @@ namespace Torvavo.CustomPdfGenerator
 			// The alignment flags come from the same mapping used for paragraphs. Text wrap is
 			// added on top, with a 10 pt gap on the side facing the text for left and right
 			// images.
-			iTextSharp.text.Image gif = iTextSharp.text.Image.GetInstance(filePath);
-			gif.ScalePercent(scalePercent);
-			gif.Alignment = GetImageAlignment(align);
+			iTextSharp.text.Image image = iTextSharp.text.Image.GetInstance(filePath);
+			image.ScalePercent(scalePercent);
+			image.Alignment = GetImageAlignment(align);
 
 			if (wrapText && align == HorizontalAlign.Right)
-				gif.IndentationLeft = 10;
+				image.IndentationLeft = 10;
 			if (wrapText && align == HorizontalAlign.Left)
-				gif.IndentationRight = 10;
+				image.IndentationRight = 10;
 			if (wrapText)
-				gif.Alignment = gif.Alignment | iTextSharp.text.Image.TEXTWRAP;
+				image.Alignment = image.Alignment | iTextSharp.text.Image.TEXTWRAP;
 
-			context.Add(gif);
+			context.Add(image);
 			// The empty paragraph after the image ends the wrap region for the content that
 			// follows.
 			context.Add(new Paragraph());
@@ -1194,11 +1193,11 @@ namespace Torvavo.CustomPdfGenerator
 
 		public void AddImage(Context context, string filePath, float scalePercent, float absoluteX, float absoluteY)
 		{
-			iTextSharp.text.Image gif = iTextSharp.text.Image.GetInstance(filePath);
-			gif.ScalePercent(scalePercent);
+			iTextSharp.text.Image image = iTextSharp.text.Image.GetInstance(filePath);
+			image.ScalePercent(scalePercent);
 			// The position is in PDF points measured from the bottom-left corner of the page.
-			gif.SetAbsolutePosition(absoluteX, absoluteY);
-			context.Add(gif);
+			image.SetAbsolutePosition(absoluteX, absoluteY);
+			context.Add(image);
 		}
 
 		public void AddWatermark(string fileName, float scalePercent, float positionX, float positionY)
@@ -1322,7 +1321,7 @@ namespace Torvavo.CustomPdfGenerator
 			while (pageNum < n)
 			{
 				pageNum++;
-				if (allPages || validPages.FindIndex(new Predicate<int>(FindPage)) >= 0)
+				if (allPages || validPages.FindIndex(FindPage) >= 0)
 				{
 					PdfImportedPage page = writer.GetImportedPage(reader, pageNum);
 
@@ -1377,8 +1376,8 @@ namespace Torvavo.CustomPdfGenerator
 					// A new page is started before the rotation check, so a rejected 90/270 page
 					// leaves an empty page behind it.
 					document.NewPage();
-					int pagerotation = reader.GetPageRotation(pageNum);
-					if (pagerotation == 90 || pagerotation == 270)
+					int pageRotation = reader.GetPageRotation(pageNum);
+					if (pageRotation == 90 || pageRotation == 270)
 					{
 						throw new LvException(LvErrorCode.Unknown, "Unknown Error; please contact Northwind Labs. [Rotation 90/270]");
 					}
@@ -1499,9 +1498,9 @@ namespace Torvavo.CustomPdfGenerator
 		}
 
 		//helper method to find matching page from provided list of page numbers
-		private bool FindPage(int intPar)
+		private bool FindPage(int pageNumber)
 		{
-			return (intPar == pageNum);
+			return (pageNumber == pageNum);
 		}
 	}
 }
