@@ -30,21 +30,21 @@ namespace Torvavo.CustomPdfGenerator
         private int _cellCount;
 
 
-        public TableBuilder(TableFormatting tableformatting)
+        public TableBuilder(TableFormatting tableFormatting)
         {
-            _tableFormatting = tableformatting;
+            _tableFormatting = tableFormatting;
 
-            _table = new PdfPTable(tableformatting.NumberOfColumns);
+            _table = new PdfPTable(tableFormatting.NumberOfColumns);
 
-            _table.HorizontalAlignment = EnumConverters.ToElementInt(tableformatting.TableHorizontalAlign);
-            _table.WidthPercentage = tableformatting.WidthPercentage;
+            _table.HorizontalAlignment = EnumConverters.ToElementInt(tableFormatting.TableHorizontalAlign);
+            _table.WidthPercentage = tableFormatting.WidthPercentage;
             // The total width is only set when positive, so zero or less leaves it unset.
-            if (tableformatting.TotalWidth > 0)
+            if (tableFormatting.TotalWidth > 0)
             {
-                _table.TotalWidth = tableformatting.TotalWidth;
+                _table.TotalWidth = tableFormatting.TotalWidth;
             }
-            _table.SetWidths(tableformatting.RelativeWidths);
-            _table.HeaderRows = tableformatting.HeaderRows;
+            _table.SetWidths(tableFormatting.RelativeWidths);
+            _table.HeaderRows = tableFormatting.HeaderRows;
 
         }
 
@@ -314,22 +314,22 @@ namespace Torvavo.CustomPdfGenerator
 
             if (cellColumn == 0 && this._cellCount > 0) // but not on the first column of the first row
             {
-                PdfPCell[] afterCells = ((PdfPRow)_table.Rows[_table.Rows.Count - 1]).GetCells();
+                PdfPCell[] previousRowCells = _table.Rows[_table.Rows.Count - 1].GetCells();
                 // The previous row's cells are the last ones added, in order, so the first of
                 // them has this position in _cellFormats.
-                int afterIndex = _cellFormats.Count - afterCells.Count(x => x != null);
-                foreach (PdfPCell afterCell in afterCells)
+                int previousRowFormatIndex = _cellFormats.Count - previousRowCells.Count(x => x != null);
+                foreach (PdfPCell previousRowCell in previousRowCells)
                 {
                     // Positions covered by a spanning cell appear as null entries and are skipped.
-                    if (afterCell != null)
+                    if (previousRowCell != null)
                     {
-                        switch (this._cellFormats[afterIndex].GetType().Name)
+                        switch (this._cellFormats[previousRowFormatIndex].GetType().Name)
                         {
                             case "TableFormatting":
-                                SetBorderFormatting(afterCell, BorderSide.Bottom, ((TableFormatting)_cellFormats[afterIndex]).BorderMiddleHorizontal);
+                                SetBorderFormatting(previousRowCell, BorderSide.Bottom, ((TableFormatting)_cellFormats[previousRowFormatIndex]).BorderMiddleHorizontal);
                                 break;
                             case "ColumnFormatting":
-                                SetBorderFormatting(afterCell, BorderSide.Bottom, ((ColumnFormatting)_cellFormats[afterIndex]).BorderMiddleHorizontal);
+                                SetBorderFormatting(previousRowCell, BorderSide.Bottom, ((ColumnFormatting)_cellFormats[previousRowFormatIndex]).BorderMiddleHorizontal);
                                 break;
                             case "RowFormatting":
                                 break; // no effect on middle Cell borders
@@ -338,7 +338,7 @@ namespace Torvavo.CustomPdfGenerator
                             default:
                                 throw new System.InvalidOperationException("Unsupported Formatting derived class");
                         }
-                        afterIndex++;
+                        previousRowFormatIndex++;
                     }
                 }
             }
